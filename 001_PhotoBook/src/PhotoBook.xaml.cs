@@ -37,6 +37,9 @@ namespace PhotoBook
                 text.Visibility = Visibility.Hidden;
                 btn_reg.Visibility = Visibility.Hidden;
             }
+
+            // The pictures of the book are in the folder "book" beside PhotoBook.exe.
+            photoBook.BookPath = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "book");
         }
 
         private void OnExit(object sender, RoutedEventArgs e)

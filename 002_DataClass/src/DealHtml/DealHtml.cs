@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.Security.Cryptography;
 using System.IO;
 using HtmlAgilityPack;
+using HtmlDocument = HtmlAgilityPack.HtmlDocument;
 
 namespace DataClass.DealHtml
 {
