@@ -29,6 +29,11 @@ namespace DataClass
         public static string UpdateUrl;
         public static string DownLoadUrl = "";
 
+        /// <summary>
+        /// The server that boolnet pings and DealHtml.DownImage downloads pictures from.
+        /// </summary>
+        public static string ServerAddress = "203.0.113.10";
+
         private static string str_sqlcon;
 
         public List<string> TxList = new List<string> { "单选题", "多选题", "判断题", "填空题", "简答题", "分析题" };
@@ -949,7 +954,7 @@ namespace DataClass
                 System.Net.NetworkInformation.Ping pingSender = new System.Net.NetworkInformation.Ping();
 
 
-                System.Net.NetworkInformation.PingReply reply = pingSender.Send("203.0.113.10");
+                System.Net.NetworkInformation.PingReply reply = pingSender.Send(ServerAddress);
                 // Any ping failure, including a host that blocks ping, counts as no network.
                 return reply.Status == System.Net.NetworkInformation.IPStatus.Success;
             }

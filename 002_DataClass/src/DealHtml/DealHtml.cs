@@ -282,7 +282,7 @@ namespace DataClass.DealHtml
                     if (!IsInFolder(imgpath, imgpath + str_src))
                         continue;
                     if (!File.Exists(imgpath + str_src))
-                        DataClass.DealFile.DealFile.DownLoadFile("http://203.0.113.10/dbzujuansystem/"+strkemu+"//" + str_src, imgpath + str_src);
+                        DataClass.DealFile.DealFile.DownLoadFile("http://" + MyModule.ServerAddress + "/dbzujuansystem/"+strkemu+"//" + str_src, imgpath + str_src);
                     string base64 = DataClass.Utils.ConverterUtil.PathImageToBase64(imgpath + str_src);
                     ImgNodes[i].Attributes["src"].Value =  base64 ;
                 }
