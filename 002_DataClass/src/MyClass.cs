@@ -1130,9 +1130,9 @@ namespace DataClass
                 responseStream.Close();
                 stream.Dispose();
                 responseStream.Dispose();
-                // Image.FromFile holds the file locked while the image is alive, so the next call
-                // writing the same name can fail and fall back to the built-in image.
-                return Image.FromFile(Application.StartupPath + "\\" + imgname + ".jpg");
+                // Read through a stream, so the image holds no lock on the file and the next call
+                // can write the same name again.
+                return Image.FromStream(new MemoryStream(File.ReadAllBytes(Application.StartupPath + "\\" + imgname + ".jpg")));
 
             }
             catch (Exception e)

@@ -123,8 +123,8 @@ namespace DataClass.Utils
         {
             try
             {
-                // The Image is not disposed, so the file stays locked until it is collected.
-                Image image = Image.FromFile(path);
+                // Read through a stream, so the image holds no lock on the file.
+                Image image = Image.FromStream(new MemoryStream(File.ReadAllBytes(path)));
 
                 using (MemoryStream m = new MemoryStream())
                 {
