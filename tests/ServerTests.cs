@@ -89,6 +89,7 @@ namespace Program.Tests
             {
                 Myclass.ConnectionString = saved;
                 File.Delete(Path.Combine(Application.StartupPath, soft + "temp.jpg"));
+                File.Delete(Path.Combine(Application.StartupPath, "temp.jpg"));
             }
         }
 

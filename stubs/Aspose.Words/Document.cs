@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Net;
 using System.Text;
 using System.Xml.Linq;
 
@@ -37,7 +36,7 @@ namespace Aspose.Words
         {
             StringBuilder html = new StringBuilder("<html><head><meta charset=\"utf-8\"></head><body>\r\n");
             foreach (Paragraph paragraph in FirstSection.Body.Paragraphs)
-                html.Append("<p>" + WebUtility.HtmlEncode(paragraph.GetText().TrimEnd('\r')) + "</p>\r\n");
+                html.Append("<p>" + paragraph.GetText().TrimEnd('\r').Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;") + "</p>\r\n");
             html.Append("</body></html>");
             File.WriteAllText(fileName, html.ToString(), Encoding.UTF8);
         }

@@ -34,7 +34,7 @@ namespace DataClass.DealFile
         /// <param name="desdir">目标</param>
         public static void CopyDirectory(string srcdir, string desdir)
         {
-            string folderName = srcdir.Substring(srcdir.LastIndexOf("\\") + 1);
+            string folderName = Path.GetFileName(srcdir);
 
             string desfolderdir = desdir + "\\" + folderName;
 
@@ -51,7 +51,7 @@ namespace DataClass.DealFile
 
                 {
 
-                    string currentdir = desfolderdir + "\\" + file.Substring(file.LastIndexOf("\\") + 1);
+                    string currentdir = desfolderdir + "\\" + Path.GetFileName(file);
                     if (!Directory.Exists(currentdir))
                     {
                         Directory.CreateDirectory(currentdir);
@@ -63,7 +63,7 @@ namespace DataClass.DealFile
                 else // 否则直接copy文件
 
                 {
-                    string srcfileName = file.Substring(file.LastIndexOf("\\") + 1);
+                    string srcfileName = Path.GetFileName(file);
 
                     srcfileName = desfolderdir + "\\" + srcfileName;
 

@@ -81,7 +81,7 @@ namespace DataClass.DealHtml
                             MemoryStream ms = new MemoryStream(bytes);
                             System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(ms);
                             string filenm = String.Format("{0:yyyyMMddHHmmssffff}", DateTime.Now) + ".png";
-                            bmp.Save(imgpath + filenm, System.Drawing.Imaging.ImageFormat.Png);
+                            using (FileStream fs = File.Create(imgpath + filenm)) bmp.Save(fs, System.Drawing.Imaging.ImageFormat.Png);
                             //关闭流
                             ms.Close();
                             ms.Dispose();
