@@ -2,18 +2,17 @@ using System.Media;
 
 namespace DataClass.PlayMp3
 {
+    /// <summary>
+    /// The file to play; SoundPlayer needs no alias or owner, so those arguments are not kept.
+    /// </summary>
     public class AudioModel
     {
         public AudioModel(string filePath, string alias, object owner)
         {
             FilePath = filePath;
-            Alias = alias;
-            Owner = owner;
         }
 
         public string FilePath { get; private set; }
-        public string Alias { get; private set; }
-        public object Owner { get; private set; }
     }
 
     /// <summary>
