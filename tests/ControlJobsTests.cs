@@ -53,6 +53,21 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ClearReachesInputsInsideGroups()
+        {
+            using (var form = new Form())
+            {
+                var text = new TextBox { Text = "a" };
+                var group = new GroupBox();
+                group.Controls.Add(text);
+                form.Controls.Add(group);
+                form.Show();
+                DealControlClass.Clear_Control(form.Controls);
+                Assert.Equal("", text.Text);
+            }
+        }
+
+        [Fact]
         public void TreesAreBuiltFromFourAndSixCharacterMarks()
         {
             var dt = new DataTable();
@@ -65,6 +80,14 @@ namespace Program.Tests
             Assert.Equal("语文(作文),数学(代数,几何)", Tree(tree.Nodes));
             Assert.Equal(3, tree.ImageList.Images.Count);
             Assert.Equal("000202", tree.Nodes[1].Nodes[1].Tag);
+        }
+
+        [Fact]
+        public void AnEmptyTableGivesTheOneNodeEmpty()
+        {
+            var tree = new TreeView();
+            DealControlClass.CreateTree(new DataTable(), tree);
+            Assert.Equal("为空", Tree(tree.Nodes));
         }
 
         [Fact]

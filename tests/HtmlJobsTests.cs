@@ -25,7 +25,16 @@ namespace Program.Tests
         {
             Assert.Equal("<p><img src=\"C:\\书\\a.png\"></p>", DealHtmlClass.addpath("<p><img src=\"a.png\"></p>", "C:\\书\\"));
             Assert.Equal("<p>无图</p>", DealHtmlClass.addpath("<p>无图</p>", "C:\\书\\"));
-            Assert.Equal("<img src=\"D:\\卷\\a.png\">", DealHtmlClass.ChangeImgPath("<img src=\"a.png\">", true, "D:\\卷"));
+        }
+
+        [Fact]
+        public void PicturePathsOfAnHtmlFileAreChanged()
+        {
+            string dir = TestDir.New();
+            string page = Path.Combine(dir, "页.html");
+            File.WriteAllText(page, "<p>图<img src=\"a.png\"></p>");
+            Assert.Equal("<p>图<img src=\"D:\\卷\\a.png\"></p>", DealHtmlClass.ChangeImgPath(page, true, "D:\\卷"));
+            Assert.Equal("<p>图<img src=\"" + dir + "\\a.png\"></p>", DealHtmlClass.ChangeImgPath(page, false, ""));
         }
 
         [Fact]
@@ -139,6 +148,24 @@ namespace Program.Tests
             Assert.StartsWith("首都是（）", (string)dt.Rows[0]["题目"]);
             Assert.Contains("北京", (string)dt.Rows[0]["题目"]);
             Assert.Equal("地球是圆的（）", dt.Rows[2]["题目"]);
+        }
+
+        [Fact]
+        public void ALetterAnswerLeavesOptionsAndPicturesWhole()
+        {
+            string dir = TestDir.New();
+            string png = Pictures.Png(Path.Combine(dir, "a.png"), 4);
+            string html = Path.Combine(dir, "试卷.html");
+            File.WriteAllText(html, "<html><body><p>1. 首都是（B）</p><p>A．上海</p><p>B．北京</p><p><img src=\"a.png\"></p></body></html>");
+            var rules = new List<RegRuleSet> { new RegRuleSet("题目", @"^\d+\.\s*", false, true), new RegRuleSet("单选题答案", @"（[A-D]+）", true, true) };
+            string question = (string)WordImportHelper.GetQuesFromWordTohtml<Question>(html, rules, "//p", "单选题").Rows[0]["题目"];
+            Assert.StartsWith("首都是（）", question);
+            Assert.Contains("A．上海", question);
+            Assert.Contains("B．北京", question);
+            string data = question.Split(new[] { "base64," }, StringSplitOptions.None)[1].Split('"')[0];
+            using (var bmp = new Bitmap(png))
+            using (var back = Image.FromStream(new MemoryStream(Convert.FromBase64String(data))))
+                Pictures.AssertSame(bmp, back);
         }
     }
 }

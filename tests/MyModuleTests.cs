@@ -84,6 +84,19 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ResultBatchesKeepTheirWrites()
+        {
+            MyModule m = Db.New(Goods);
+            List<object> values = m.getobjectsqlcom(new List<SqlStrParameter>
+            {
+                new SqlStrParameter { strsql = "insert into 商品 (名称) values (?)", pram = new object[] { "苹果" } },
+                new SqlStrParameter { strsql = "select count(*) from 商品" },
+            });
+            Assert.Equal("1", values[1].ToString());
+            Assert.Equal(new[] { "苹果" }, m.getListString("select 名称 from 商品", "名称"));
+        }
+
+        [Fact]
         public void ObjectBatchesRollBackOnlyTheFailingObject()
         {
             MyModule m = Db.New(Goods);

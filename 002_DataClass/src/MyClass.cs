@@ -498,6 +498,7 @@ namespace DataClass
                             // A failed statement adds nothing to the list, so the results no
                             // longer line up with the input positions after a failure.
                             l.Add( oledbcom.ExecuteScalar());
+                            OleTrans.Commit();
                         }
                         catch (Exception e1)
                         {

@@ -53,6 +53,7 @@ namespace DataClass.DealControl
                     if (((ComboBox)C).Visible) ((ComboBox)C).Text = "";
                 if (C.GetType().Name == "PictureBox")
                     if (((PictureBox)C).Visible) ((PictureBox)C).Image = null;
+                Clear_Control(C.Controls);
             }
         }
 
@@ -79,6 +80,7 @@ namespace DataClass.DealControl
                 if (dt?.Rows.Count <= 0)
                 {
                     tn.Text = "为空";
+                    treeView.Nodes.Add(tn);
                 }
                 else
                 {

@@ -299,7 +299,7 @@ namespace DataClass.DealHtml
         {
             //新建文档
             HtmlDocument _HtmlDocument = new HtmlDocument();
-            _HtmlDocument.LoadHtml(filepath);
+            _HtmlDocument.Load(filepath);
             HtmlNodeCollection ImgNodes = _HtmlDocument.DocumentNode.SelectNodes("//img[@src]");
             if (ImgNodes != null)
             {

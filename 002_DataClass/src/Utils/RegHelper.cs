@@ -97,19 +97,19 @@ namespace DataClass.Utils
                     {
                         // The first and last characters of the answer match are dropped, so the
                         // match must be at least 2 long; for example "(A)" gives "A". The answer
-                        // text is then removed from the question.
+                        // is then removed from that match in the question, leaving "()".
                         t.答案 = data.RegValue.Substring(1,data.RegValue.Length-2);
-                        t.题目 = t.题目.Replace(t.答案, "");
+                        t.题目 = t.题目.Replace(data.RegValue, data.RegValue.Remove(1, t.答案.Length));
                     }
                     else if (data.Name == "判断题答案" && t != null)
                     {
                         t.答案 = data.RegValue.Substring(1, data.RegValue.Length - 2);
-                        t.题目 = t.题目.Replace(t.答案, "");
+                        t.题目 = t.题目.Replace(data.RegValue, data.RegValue.Remove(1, t.答案.Length));
                     }
                     else if (data.Name == "多选题答案" && t != null)
                     {
                         t.答案 = data.RegValue.Substring(1, data.RegValue.Length - 2);
-                        t.题目 = t.题目.Replace(t.答案, "");
+                        t.题目 = t.题目.Replace(data.RegValue, data.RegValue.Remove(1, t.答案.Length));
                     }
                     else 
                     {
