@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Text;
-using System.Web.Script.Serialization;
+using DataClass.Utils;
 
 namespace DataClass
 {
@@ -39,17 +39,12 @@ namespace DataClass
     /// </summary>
     public class ReplyType
     {
-        private static string Json(object o)
-        {
-            return new JavaScriptSerializer().Serialize(o);
-        }
-
         /// <summary>
         /// A permanent QR code request with a string scene.
         /// </summary>
         public static string Message_Mould_MakeQRLIMIT(string scene)
         {
-            return Json(new { action_name = "QR_LIMIT_STR_SCENE", action_info = new { scene = new { scene_str = scene } } });
+            return JsonHelper.ToJson(new { action_name = "QR_LIMIT_STR_SCENE", action_info = new { scene = new { scene_str = scene } } });
         }
 
         /// <summary>
@@ -57,7 +52,7 @@ namespace DataClass
         /// </summary>
         public static string Message_Mould_MakeQR(string scene)
         {
-            return Json(new { expire_seconds = 2592000, action_name = "QR_STR_SCENE", action_info = new { scene = new { scene_str = scene } } });
+            return JsonHelper.ToJson(new { expire_seconds = 2592000, action_name = "QR_STR_SCENE", action_info = new { scene = new { scene_str = scene } } });
         }
 
         /// <summary>
@@ -65,7 +60,7 @@ namespace DataClass
         /// </summary>
         public static string Message_SendText(string openid, string text)
         {
-            return Json(new { touser = openid, msgtype = "text", text = new { content = text } });
+            return JsonHelper.ToJson(new { touser = openid, msgtype = "text", text = new { content = text } });
         }
     }
 
