@@ -25,12 +25,13 @@ namespace Program.Tests
             var open = new ToolStripMenuItem("打开");
             open.DropDownItems.Add("最近");
             file.DropDownItems.Add(open);
+            file.DropDownItems.Add(new ToolStripSeparator());
             file.DropDownItems.Add(new ToolStripMenuItem("退出"));
             menu.Items.Add(file);
             menu.Items.Add(new ToolStripMenuItem("帮助"));
             var tree = new TreeView();
             DealControlClass.GetMenu(tree, menu);
-            Assert.Equal("文件(打开(最近),退出),帮助", Tree(tree.Nodes));
+            Assert.Equal("文件(打开(最近),,退出),帮助", Tree(tree.Nodes));
         }
 
         [Fact]

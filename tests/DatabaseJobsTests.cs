@@ -49,6 +49,7 @@ namespace Program.Tests
             string team = Guid.NewGuid().ToString("N");
             m.getsqlcom("insert into 代表队信息 (名称,音频,犯规音频) values (?,?,?)", team, Sound.Wav(440), Sound.Wav(220));
             m.getsqlcom("insert into 代表队信息 (名称) values (?)", "没有音频");
+            m.getsqlcom("insert into 代表队信息 (名称,犯规音频) values (?,?)", team, Sound.Wav(110));
 
             bool played = false;
             Assert.True(Sound.Played(() => played = DealMusic.PlayAudio("1", "代表队信息")));
@@ -56,12 +57,14 @@ namespace Program.Tests
             Assert.False(DealMusic.PlayAudio("2", "代表队信息"));
 
             string folder = Path.Combine(Application.StartupPath, "音频");
-            string[] files = { Path.Combine(folder, "1" + team + ".wav"), Path.Combine(folder, "1" + team + "成功.wav") };
+            string[] files = { Path.Combine(folder, "1" + team + ".wav"), Path.Combine(folder, "1" + team + "成功.wav"), Path.Combine(folder, "3" + team + ".wav") };
             try
             {
                 Assert.True(DealMusic.MakeMusic());
                 Assert.Equal(Sound.Wav(220), File.ReadAllBytes(files[0]));
                 Assert.Equal(Sound.Wav(440), File.ReadAllBytes(files[1]));
+                Assert.Equal(Sound.Wav(110), File.ReadAllBytes(files[2]));
+                Assert.False(File.Exists(Path.Combine(folder, "3" + team + "成功.wav")));
             }
             finally
             {

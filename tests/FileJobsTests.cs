@@ -33,18 +33,19 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void UnZipWritesNoEntryThatClimbsOutOfTheTarget()
+        public void UnZipMakesSubfoldersAndWritesNoEntryThatClimbsOutOfTheTarget()
         {
             string dir = TestDir.New();
             string zip = Path.Combine(dir, "evil.zip");
             using (var s = new ZipOutputStream(File.Create(zip)))
-                foreach (string name in new[] { "../outside.txt", "inside.txt" })
+                foreach (string name in new[] { "../outside.txt", "inside.txt", "sub/inner.txt" })
                 {
                     s.PutNextEntry(new ZipEntry(name));
                     s.Write(new byte[] { 65 }, 0, 1);
                 }
             ZipHelper.UnZip(zip, Path.Combine(dir, "out"));
             Assert.True(File.Exists(Path.Combine(dir, "out", "inside.txt")));
+            Assert.Equal("A", File.ReadAllText(Path.Combine(dir, "out", "sub", "inner.txt")));
             Assert.False(File.Exists(Path.Combine(dir, "outside.txt")));
         }
 
@@ -74,13 +75,15 @@ namespace Program.Tests
             Assert.Equal("1 < 2", HtmlHelper.FilterHtml("1 < 2"));
             string dir = TestDir.New();
             string xml = Path.Combine(dir, "config.xml");
-            File.WriteAllText(xml, "<config><item name=\"服务器\">127.0.0.1</item><port>80</port></config>");
+            File.WriteAllText(xml, "<config><!-- 地址 --><item name=\"服务器\">127.0.0.1</item><port>80</port></config>");
             Assert.Equal(File.ReadAllText(xml), FileHelper.ReadFile(xml));
             Assert.Equal("", FileHelper.ReadFile(Path.Combine(dir, "没有.txt")));
             var reader = new DealXml();
             Assert.Equal("服务器", reader.GetXmlInfo(xml, "config", "item", "name"));
             Assert.Equal("80", reader.GetXmlInfo(xml, "config", "port"));
             Assert.Equal("", reader.GetXmlInfo(Path.Combine(dir, "没有.xml"), "config", "port"));
+            Assert.Equal("", reader.GetXmlInfo(xml, "settings", "port"));
+            Assert.Equal("<config><!-- 地址 --><item name=\"服务器\">127.0.0.1</item><port>80</port></config>", File.ReadAllText(xml));
         }
 
         [Fact]

@@ -68,13 +68,14 @@ namespace Program.Tests
         [Fact]
         public void ListsAndTablesConvertBothWays()
         {
-            var rows = new List<Row> { new Row { 名称 = "甲", 数量 = 1, 日期 = new DateTime(2026, 1, 2), 照片 = new byte[] { 1 } }, null, new Row { 名称 = "乙", 数量 = 2 } };
+            var rows = new List<Row> { new Row { 名称 = "甲", 数量 = 1, 日期 = new DateTime(2026, 1, 2), 照片 = new byte[] { 1 }, 页数 = 3 }, null, new Row { 名称 = "乙", 数量 = 2 } };
             DataTable dt = ConverterUtil.ConvertListToDataTable(rows);
             Assert.Equal(2, dt.Rows.Count);
             var back = ConverterUtil.ConvertDataTableToList<Row>(dt);
             Assert.Equal(new[] { "甲1", "乙2" }, back.Select(r => r.名称 + r.数量));
             Assert.Equal(new DateTime(2026, 1, 2), back[0].日期);
             Assert.Equal(new byte[] { 1 }, back[0].照片);
+            Assert.Equal(new int?[] { 3, null }, back.Select(r => r.页数));
 
             string dir = TestDir.New();
             string png = Pictures.Png(Path.Combine(dir, "a.png"), 2);
@@ -92,6 +93,7 @@ namespace Program.Tests
             public int 数量 { get; set; }
             public DateTime 日期 { get; set; }
             public byte[] 照片 { get; set; }
+            public int? 页数 { get; set; }
         }
 
         private static string Docx(params string[] paragraphs)
@@ -133,21 +135,22 @@ namespace Program.Tests
         public void QuestionsAreImportedFromWordHtml()
         {
             string html = Path.Combine(TestDir.New(), "试卷.html");
-            File.WriteAllText(html, "<html><body><p>单选题</p><p>1. 首都是（A）</p><p>A. 北京</p><p>2. 一加一（B）</p>" +
-                "<p>判断题</p><p>3. 地球是圆的（对）</p></body></html>");
+            File.WriteAllText(html, "<html><body><p>单选题</p><p>1. 首都是（A）</p><p>A. 北京</p><p>2. 一加一（B）</p><p>3. 空着（）</p>" +
+                "<p>判断题</p><p>4. 地球是圆的（对）</p></body></html>");
             var rules = new List<RegRuleSet>
             {
                 new RegRuleSet("题目类型", @"^(单选题|判断题)$", true, true),
                 new RegRuleSet("题目", @"^\d+\.\s*", false, true),
-                new RegRuleSet("单选题答案", @"（[A-D]+）", true, true),
+                new RegRuleSet("单选题答案", @"（[A-D]*）", true, true),
                 new RegRuleSet("判断题答案", @"（[对错]）", true, true),
             };
             DataTable dt = WordImportHelper.GetQuesFromWordTohtml<Question>(html, rules, "//p", "");
-            Assert.Equal(new[] { "1|A|单选题", "2|B|单选题", "3|对|判断题" },
+            Assert.Equal(new[] { "1|A|单选题", "2|B|单选题", "3||单选题", "4|对|判断题" },
                 dt.Rows.Cast<DataRow>().Select(r => r["序号"] + "|" + r["答案"] + "|" + r["题目类型"]));
             Assert.StartsWith("首都是（）", (string)dt.Rows[0]["题目"]);
             Assert.Contains("北京", (string)dt.Rows[0]["题目"]);
-            Assert.Equal("地球是圆的（）", dt.Rows[2]["题目"]);
+            Assert.Equal("空着（）", dt.Rows[2]["题目"]);
+            Assert.Equal("地球是圆的（）", dt.Rows[3]["题目"]);
         }
 
         [Fact]

@@ -75,7 +75,8 @@ namespace Program.Tests
                 using (var server = new WeChatServer())
                 {
                     using (Image limit = MakeQRClass.MakeQr(soft, "A1"))
-                        Pictures.AssertSame(WeChatServer.Picture(WeChatServer.Ticket("5|" + soft + "|A1")), limit);
+                    using (Image again = MakeQRClass.MakeQr(soft, "A1"))
+                        Pictures.AssertSame(WeChatServer.Picture(WeChatServer.Ticket("5|" + soft + "|A1")), again);
                     using (Image temp = MakeQRClass.MakeQr(soft, "张三", "13800000000"))
                         Pictures.AssertSame(WeChatServer.Picture(WeChatServer.Ticket("1|" + soft + "|张三|13800000000|系统自动生成")), temp);
                     Assert.True(File.Exists(Path.Combine(Application.StartupPath, soft + "temp.jpg")));

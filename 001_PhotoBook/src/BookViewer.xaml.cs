@@ -114,6 +114,7 @@ namespace PhotoBook
             pageBmp.EndInit();
 
             pageEvenBottom.Source = pageBmp;
+            pageEvenBottom.Loaded -= new RoutedEventHandler(PageEvenBottom_Loaded);
             pageEvenBottom.Loaded += new RoutedEventHandler(PageEvenBottom_Loaded);
         }
 
@@ -127,6 +128,7 @@ namespace PhotoBook
             pageBmp.EndInit();
 
             pageEvenTop.Source = pageBmp;
+            pageEvenTop.Loaded -= new RoutedEventHandler(PageEvenTop_Loaded);
             pageEvenTop.Loaded += new RoutedEventHandler(PageEvenTop_Loaded);
         }
 
@@ -140,6 +142,7 @@ namespace PhotoBook
             pageBmp.EndInit();
 
             pageOddBottom.Source = pageBmp;
+            pageOddBottom.Loaded -= new RoutedEventHandler(PageOddBottom_Loaded);
             pageOddBottom.Loaded += new RoutedEventHandler(PageOddBottom_Loaded);
         }
 
@@ -154,6 +157,7 @@ namespace PhotoBook
             
 
             pageOddTop.Source = pageBmp;
+            pageOddTop.Loaded -= new RoutedEventHandler(PageOddTop_Loaded);
             pageOddTop.Loaded +=   new RoutedEventHandler(PageOddTop_Loaded);
         }
 

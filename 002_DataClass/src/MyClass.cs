@@ -110,11 +110,11 @@ namespace DataClass
                     char ch;
                     if ((num2 % 2) == 0)
                     {
-                        ch = (char)(0x30 + ((ushort)(num2 % 10)));
+                        ch = (char)(0x30 + ((ushort)(num2 / 2 % 10)));
                     }
                     else
                     {
-                        ch = (char)(0x41 + ((ushort)(num2 % 0x1a)));
+                        ch = (char)(0x41 + ((ushort)(num2 / 2 % 0x1a)));
                     }
                     str = str + ch.ToString();
                 }
@@ -1024,9 +1024,9 @@ namespace DataClass
                         {
                             byte[] imgBytesIn1 = (byte[])dt.Rows[i]["照片"];
                             MemoryStream ms1 = new MemoryStream(imgBytesIn1);
-                            // GDI+ needs the stream to remain open for the life of the image, so
-                            // closing it here can make later use of the image fail.
-                            Image image = Image.FromStream(ms1);
+                            // GDI+ needs the stream to remain open for the life of an image read
+                            // from it, so a copy is kept, which needs no stream once it is made.
+                            Image image = new Bitmap(Image.FromStream(ms1));
                             ms1.Close();
                             ms1.Dispose();
 

@@ -40,8 +40,8 @@ namespace DataClass
                         // other file in the folder is skipped, and subfolders are never visited.
                         if ((file.EndsWith("config.ini"))||(file.EndsWith("info.exe")))
                         {
-                            // The connection is closed only when the file is not reported as in
-                            // use; the file is then opened either way.
+                            // DealFile.IsFileInUse is true when the file can be opened alone, so the
+                            // connection is closed when it can't; the file is then opened either way.
                             if (!DataClass.DealFile.DealFile.IsFileInUse(file)) new MyModule().con_close();
                             //打开压缩文件
                             fs = File.OpenRead(file);
@@ -111,7 +111,17 @@ namespace DataClass
             s.SetLevel(6);
             // An empty password still gets assigned; the no-password overloads pass "" here.
             s.Password = Password;
-            bool result = ZipFileDictory(FolderToZip, s, "");
+            bool result;
+            try
+            {
+                result = ZipFileDictory(FolderToZip, s, "");
+            }
+            catch
+            {
+                // The archive is closed before the error goes on, so its file is not left open.
+                s.Close();
+                throw;
+            }
             // Finish writes the central directory; without it the archive cannot be opened.
             s.Finish();
             s.Close();
@@ -268,9 +278,9 @@ namespace DataClass
                     if (theEntry.Name != String.Empty)
                     {
                         string n1 = theEntry.Name;//获取名称 
-                        // A leading "/" is stripped; otherwise Path.Combine would treat the name
-                        // as rooted and discard ZipedFolder.
-                        if (n1.StartsWith("/") || n1.StartsWith(@"/")) n1 = n1.Substring(1, n1.Length - 1);
+                        // A leading "/" or "\" is stripped; otherwise Path.Combine would treat the
+                        // name as rooted and discard ZipedFolder.
+                        if (n1.StartsWith("/") || n1.StartsWith(@"\")) n1 = n1.Substring(1, n1.Length - 1);
                         fileName = Path.Combine(ZipedFolder, n1);
                         fileName = fileName.Replace(@"/", @"\");//替换斜杠
                         // GetFullPath resolves any ".." segments before the prefix test, so names
@@ -291,8 +301,9 @@ namespace DataClass
                         }
                         else//文件直接生成
                         {
-                            // File.Create needs the parent folder to exist already; it exists only
-                            // if a folder entry for it came earlier in the archive.
+                            // The parent folder is made here, as an archive need not hold a folder
+                            // entry for it.
+                            Directory.CreateDirectory(Path.GetDirectoryName(fileName));
                             streamWriter = File.Create(fileName);
                             int size = 2048;
                             byte[] data = new byte[2048];

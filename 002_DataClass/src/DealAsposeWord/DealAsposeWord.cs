@@ -104,12 +104,12 @@ namespace DataClass.DealAsposeWord
         public static string GetHtml(string url)
         {
             System.Net.WebRequest request = System.Net.WebRequest.Create(url);
-            System.Net.WebResponse response = request.GetResponse();
-            System.IO.StreamReader reader = new System.IO.StreamReader(response.GetResponseStream(), System.Text.Encoding.Default);
-            string str_html = reader.ReadToEnd();
-            reader.Close();
-            response.Close();
-            return str_html;
+            using (System.Net.WebResponse response = request.GetResponse())
+            using (System.IO.StreamReader reader = new System.IO.StreamReader(response.GetResponseStream(), System.Text.Encoding.Default))
+            {
+                string str_html = reader.ReadToEnd();
+                return str_html;
+            }
         }
         /// <summary>
         /// 将Word文件另存为HTML文件
@@ -130,9 +130,10 @@ namespace DataClass.DealAsposeWord
         /// <returns></returns>
         public static string SaveWordAsHtml(string filesource, string filePath,SaveFormat format)
         {
+            string newfile = "";
             try
             {
-                string newfile = DataClass.DealFile.DealFile.Copyfile(filePath);
+                newfile = DataClass.DealFile.DealFile.Copyfile(filePath);
                 if (String.IsNullOrEmpty(newfile)) return "";
                 //复制源文件然后使用复制的文件
                 Document doc = new Document(newfile);
@@ -142,6 +143,9 @@ namespace DataClass.DealAsposeWord
             }
             catch (Exception ex)
             {
+                // The copy is removed and the cause logged, as the caller sees only "".
+                if (System.IO.File.Exists(newfile)) System.IO.File.Delete(newfile);
+                LogHelper.AppendLog(ex);
                 return "";
             }
         }
@@ -154,6 +158,8 @@ namespace DataClass.DealAsposeWord
         public static bool IsFileInUse(string fileName)
         {
             bool inUse = false;
+            if (!File.Exists(fileName))
+                return inUse;
             FileStream fs = null;
             try
             {
@@ -171,6 +177,8 @@ namespace DataClass.DealAsposeWord
         }
         public static string GetSuffix(string fileUpload)
         {
+            if (fileUpload.LastIndexOf('.') < 0)
+                return "";
             string extension = fileUpload.Substring(fileUpload.LastIndexOf('.'), fileUpload.Length - fileUpload.LastIndexOf('.'));
             return extension;
         }

@@ -27,8 +27,8 @@ namespace DataClass.DealControl
                     for (int x = 0; x < mnuLevelOne.DropDownItems.Count; x++)
                     {
                         TreeNode TBaseNodeChd = TBaseNode.Nodes.Add(mnuLevelOne.DropDownItems[x].Text);
-                        ToolStripDropDownItem mnuLeveTwo = (ToolStripDropDownItem)mnuLevelOne.DropDownItems[x];
-                        if (mnuLeveTwo.HasDropDownItems && mnuLeveTwo.DropDownItems.Count > 0)
+                        ToolStripDropDownItem mnuLeveTwo = mnuLevelOne.DropDownItems[x] as ToolStripDropDownItem;
+                        if (mnuLeveTwo != null && mnuLeveTwo.HasDropDownItems && mnuLeveTwo.DropDownItems.Count > 0)
                         {
                             for (int y = 0; y < mnuLeveTwo.DropDownItems.Count; y++)
                                 TBaseNodeChd.Nodes.Add(mnuLeveTwo.DropDownItems[y].Text);

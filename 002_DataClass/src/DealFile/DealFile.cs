@@ -94,19 +94,20 @@ namespace DataClass.DealFile
         /// <returns></returns>
         public static bool DownLoadFile(string url, string fileName)
         {
-
+            System.Net.WebResponse myrp = null;
+            Stream so = null;
             try
             {
 
                 HttpWebRequest Myrq = (HttpWebRequest)WebRequest.Create(url);
 
-                System.Net.WebResponse myrp = Myrq.GetResponse();
+                myrp = Myrq.GetResponse();
 
                 Stream st = myrp.GetResponseStream();
 
                 byte[] by = new byte[1024];
 
-                Stream so = CreateFile(fileName);
+                so = CreateFile(fileName);
 
                 System.IO.Stream myStream = myrp.GetResponseStream();
 
@@ -139,7 +140,11 @@ namespace DataClass.DealFile
             {
                 return false;
             }
-
+            finally
+            {
+                if (so != null) so.Close();
+                if (myrp != null) myrp.Close();
+            }
         }
 
         private static FileStream CreateFile(string fileName)

@@ -50,6 +50,8 @@ namespace DataClass.DealHtml
         /// <returns></returns>
         public static string GetSuffix(string fileUpload)
         {
+            if (fileUpload.LastIndexOf('.') < 0)
+                return "";
             string extension = fileUpload.Substring(fileUpload.LastIndexOf('.'), fileUpload.Length - fileUpload.LastIndexOf('.'));
             return extension;
         } 
@@ -82,6 +84,7 @@ namespace DataClass.DealHtml
                             System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(ms);
                             string filenm = String.Format("{0:yyyyMMddHHmmssffff}", DateTime.Now) + ".png";
                             using (FileStream fs = File.Create(imgpath + filenm)) bmp.Save(fs, System.Drawing.Imaging.ImageFormat.Png);
+                            bmp.Dispose();
                             //关闭流
                             ms.Close();
                             ms.Dispose();

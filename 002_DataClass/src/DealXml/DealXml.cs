@@ -22,12 +22,15 @@ namespace DataClass.DealXml
             XmlDocument xmldoc = new XmlDocument();
             xmldoc.XmlResolver = null;
             xmldoc.Load(Dir);
-            XmlNodeList name = xmldoc.SelectSingleNode(nodeinfo).ChildNodes;
+            XmlNode node = xmldoc.SelectSingleNode(nodeinfo);
+            if (node == null)
+                return getstate;
+            XmlNodeList name = node.ChildNodes;
 
             foreach (XmlNode xn in name)
             {
-                XmlElement xe = (XmlElement)xn;
-                if (xe.Name == nodename)
+                XmlElement xe = xn as XmlElement;
+                if (xe != null && xe.Name == nodename)
                 {
                     if (!String.IsNullOrEmpty(attribute))
                         getstate = xe.GetAttribute(attribute);//xe之前可看成xml中item，此处可看成get属性value
@@ -35,7 +38,6 @@ namespace DataClass.DealXml
                         getstate = xe.InnerText;
                 }
             }
-            xmldoc.Save(Dir);
             return getstate;
         }
 

@@ -144,13 +144,13 @@ namespace DataClass.PlayMp3
                     FileStream streams = new FileStream(ofd.FileName, FileMode.Open);
                     BinaryReader reader = new BinaryReader(streams);
                     Byte[] Buffer = reader.ReadBytes((Int32)streams.Length);
+                    reader.Close();
+                    streams.Close();
+                    streams.Dispose();
                     PlayMusic(new MemoryStream(Buffer));
 
                     MyModule myModule = new MyModule();
                     myModule.getsqlcom(str, new object[] { Buffer });
-                    reader.Close();
-                    streams.Close();
-                    streams.Dispose();
                     return true;
                 }
                 return false;
@@ -186,7 +186,7 @@ namespace DataClass.PlayMp3
                         stream.Dispose();
                     }
                     str_file = str_ip + dt.Rows[i]["id"].ToString() + dt.Rows[i]["名称"].ToString() + "成功.wav";
-                    if (!File.Exists(str_file))
+                    if (!File.Exists(str_file) && dt.Rows[i]["音频"] != System.DBNull.Value)
                     {
                         byte[] bytes = (byte[])dt.Rows[i]["音频"];
                         FileInfo file = new FileInfo(str_file);

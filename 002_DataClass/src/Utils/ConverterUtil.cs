@@ -27,8 +27,8 @@ namespace DataClass.Utils
             foreach (System.Reflection.PropertyInfo item in entityType.GetProperties())
             {
                 // Each public property becomes a column of the same name and type; a Nullable<>
-                // property type is passed straight to DataColumn.
-                DataColumn c = new DataColumn(item.Name, item.PropertyType);
+                // property gives a column of its underlying type, as DataColumn takes no Nullable<>.
+                DataColumn c = new DataColumn(item.Name, Nullable.GetUnderlyingType(item.PropertyType) ?? item.PropertyType);
                 dt.Columns.Add(c);
             }
             int count = list.Count;
@@ -39,7 +39,7 @@ namespace DataClass.Utils
                 DataRow row = dt.NewRow();
                 foreach (System.Reflection.PropertyInfo item in entityType.GetProperties())
                 {
-                    row[item.Name] = item.GetValue(list[i], null);
+                    row[item.Name] = item.GetValue(list[i], null) ?? DBNull.Value;
                 }
                 dt.Rows.Add(row);
             }
@@ -67,37 +67,39 @@ namespace DataClass.Utils
                     if (pi != null && item[i] != System.DBNull.Value)
                     {
                         object value = item[i];
+                        // A Nullable<> property is filled as its underlying type.
+                        Type type = Nullable.GetUnderlyingType(pi.PropertyType) ?? pi.PropertyType;
                         // Numeric and date values go through ToString and Parse, so they follow
                         // the current culture's format; text that will not parse throws.
-                        if (pi.PropertyType == typeof(double))
+                        if (type == typeof(double))
                         {
                             value = double.Parse(item[i].ToString());
                         }
-                        else if (pi.PropertyType == typeof(int))
+                        else if (type == typeof(int))
                         {
                             value = int.Parse(item[i].ToString());
                         }
-                        else if (pi.PropertyType == typeof(long))
+                        else if (type == typeof(long))
                         {
                             value = long.Parse(item[i].ToString());
                         }
-                        else if (pi.PropertyType == typeof(decimal))
+                        else if (type == typeof(decimal))
                         {
                             value = decimal.Parse(item[i].ToString());
                         }
-                        else if (pi.PropertyType == typeof(long))
+                        else if (type == typeof(long))
                         {
                             value = long.Parse(item[i].ToString());
                         }
-                        else if (pi.PropertyType == typeof(float))
+                        else if (type == typeof(float))
                         {
                             value = float.Parse(item[i].ToString());
                         }
-                        else if (pi.PropertyType == typeof(DateTime))
+                        else if (type == typeof(DateTime))
                         {
                             value = DateTime.Parse(item[i].ToString());
                         }
-                        else if (pi.PropertyType == typeof(byte[]))
+                        else if (type == typeof(byte[]))
                         {
                             value = (byte[])item[i];
                         }

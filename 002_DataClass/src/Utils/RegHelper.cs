@@ -162,9 +162,9 @@ namespace DataClass.Utils
                     Directory.CreateDirectory(RootTmpFilepath);
                 }
                 Object objSourceDoc = filePath;
-                // The name has only one-second resolution, and the last "ss" repeats the seconds,
-                // so two conversions within the same second overwrite each other's output.
-                string tmpFileName = DateTime.Now.ToString("yyyyMMddHHmmssss") + ".html";
+                // The name goes down to a ten-thousandth of a second, so conversions one after
+                // another get their own output files.
+                string tmpFileName = DateTime.Now.ToString("yyyyMMddHHmmssffff") + ".html";
                 result = RootTmpFilepath + tmpFileName;
                 Object objTargetPath = result;
                 Object readOnly = true;
