@@ -77,7 +77,7 @@ namespace DataClass.DealControl
                 SortedList sl = new SortedList();
                 TreeNode tn = new TreeNode();
                 string str = "";//临时用的字符串，此处运用在树形表中树的枝结构的索引
-                if (dt?.Rows.Count <= 0)
+                if (dt == null || dt.Rows.Count <= 0)
                 {
                     tn.Text = "为空";
                     treeView.Nodes.Add(tn);
