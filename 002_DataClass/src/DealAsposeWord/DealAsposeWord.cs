@@ -177,10 +177,7 @@ namespace DataClass.DealAsposeWord
         }
         public static string GetSuffix(string fileUpload)
         {
-            if (fileUpload.LastIndexOf('.') < 0)
-                return "";
-            string extension = fileUpload.Substring(fileUpload.LastIndexOf('.'), fileUpload.Length - fileUpload.LastIndexOf('.'));
-            return extension;
+            return DataClass.DealHtml.DealHtml.GetSuffix(fileUpload);
         }
 
         /// <summary>
