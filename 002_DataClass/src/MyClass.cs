@@ -1026,7 +1026,8 @@ namespace DataClass
                             MemoryStream ms1 = new MemoryStream(imgBytesIn1);
                             // GDI+ needs the stream to remain open for the life of an image read
                             // from it, so a copy is kept, which needs no stream once it is made.
-                            Image image = new Bitmap(Image.FromStream(ms1));
+                            Image image;
+                            using (Image source = Image.FromStream(ms1)) image = new Bitmap(source);
                             ms1.Close();
                             ms1.Dispose();
 
