@@ -16,7 +16,7 @@ using Word = DataClass.DealAsposeWord.DealAsposeWord;
 
 namespace Program.Tests
 {
-    public class HtmlJobsTests
+    public class HtmlTests
     {
         private static readonly string Images = Path.Combine(Application.StartupPath, "images");
 

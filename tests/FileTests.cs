@@ -13,7 +13,7 @@ using DealFileClass = DataClass.DealFile.DealFile;
 
 namespace Program.Tests
 {
-    public class FileJobsTests
+    public class FileTests
     {
         [Fact]
         public void ZipOfOneFileWithAndWithoutPasswordUnZipsBack()

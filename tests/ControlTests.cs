@@ -10,7 +10,7 @@ using DealControlClass = DataClass.DealControl.DealControl;
 
 namespace Program.Tests
 {
-    public class ControlJobsTests
+    public class ControlTests
     {
         private static string Tree(TreeNodeCollection nodes)
         {

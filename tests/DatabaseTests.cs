@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    public class DatabaseJobsTests
+    public class DatabaseTests
     {
         private static byte[] Png(int width)
         {
