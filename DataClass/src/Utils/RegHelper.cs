@@ -80,10 +80,9 @@ namespace DataClass.Utils
                 List<RegModal> regModals = CommonRegByRule(filePath, regRuleSets,xpath);
                 if (regModals == null||regModals.Count == 0) return null;
                 List<T> list = new List<T>();
-                T t;
-                t = default(T);
+                T t = default(T);
 
-                Type t1 = typeof(T);
+                Type type = typeof(T);
                 int xuhao = 0;
                 foreach (var data in regModals)
                 {
@@ -113,7 +112,7 @@ namespace DataClass.Utils
                     }
                     else 
                     {
-                        foreach (PropertyInfo info in t1.GetProperties())
+                        foreach (PropertyInfo info in type.GetProperties())
                         {
                             if (data.Name == info.Name)
                             {
@@ -146,8 +145,8 @@ namespace DataClass.Utils
             if (sourceList == null || sourceList.Count == 0) return null;
 
             // Image src values are resolved against the folder that holds the html file.
-            string filepath = Path.GetDirectoryName(filePath);
-            sourceList = CtrlPathAndMoveFile(sourceList, regRuleSets, filepath);
+            string htmlFolder = Path.GetDirectoryName(filePath);
+            sourceList = CtrlPathAndMoveFile(sourceList, regRuleSets, htmlFolder);
             return sourceList;
         }
 
@@ -279,19 +278,19 @@ namespace DataClass.Utils
                 RegModal lastOne = new RegModal();
                 // Between the latest "题目" hit and the latest "答案" hit, the one with the higher
                 // xuhao is the open item.
-                RegModal lastModal = list.FindLast(s => s.Name == "题目");
-                RegModal lastModal2 = list.FindLast(s => s.Name == "答案");
-                if(lastModal == null && lastModal2 == null)
+                RegModal lastQuestion = list.FindLast(s => s.Name == "题目");
+                RegModal lastAnswer = list.FindLast(s => s.Name == "答案");
+                if(lastQuestion == null && lastAnswer == null)
                 {
                     continue;
                 }
-                if (lastModal != null && lastModal2 == null) lastOne = lastModal;
-                if (lastModal == null && lastModal2 != null) lastOne = lastModal2;
-                if (lastModal != null && lastModal2 != null)
-                    if (lastModal.xuhao > lastModal2.xuhao)
-                        lastOne = lastModal;
+                if (lastQuestion != null && lastAnswer == null) lastOne = lastQuestion;
+                if (lastQuestion == null && lastAnswer != null) lastOne = lastAnswer;
+                if (lastQuestion != null && lastAnswer != null)
+                    if (lastQuestion.xuhao > lastAnswer.xuhao)
+                        lastOne = lastQuestion;
                     else
-                        lastOne = lastModal2;
+                        lastOne = lastAnswer;
 
                 // A node that matched no rule is appended as html to the open item, which is how
                 // multi-paragraph questions are joined.
@@ -320,9 +319,6 @@ namespace DataClass.Utils
                     continue;
                 }
 
-                // The rule found here is never used below.
-                RegRuleSet set = ruleSets.Find(a => a.Name == modal.Name);
-
                 doc.LoadHtml(modal.RegValue);
                 HtmlNodeCollection nodes = doc.DocumentNode.SelectNodes("//img");
                 if (nodes != null && nodes.Count > 0)
@@ -331,7 +327,6 @@ namespace DataClass.Utils
                     {
                         // An img tag with no src attribute would throw here.
                         string src = node.Attributes["src"].Value;
-                        string filename = src;
                         string destFilePath = src;
                         // A relative src is turned into a path under the html file's folder.
                         if (!src.Contains(tmpFilePath))
