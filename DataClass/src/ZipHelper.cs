@@ -144,22 +144,22 @@ namespace DataClass
                 throw new FileNotFoundException("指定要压缩的文件: " + FileToZip + " 不存在!");
             }
 
-            FileStream ZipFile = null;
+            FileStream fileStream = null;
             ZipOutputStream ZipStream = null;
             ZipEntry ZipEntry = null;
             bool result = true;
             try
             {
                 //打开压缩文件
-                ZipFile = File.OpenRead(FileToZip);
-                byte[] buffer = new byte[ZipFile.Length];
-                ZipFile.Read(buffer, 0, buffer.Length);
-                ZipFile.Close();
+                fileStream = File.OpenRead(FileToZip);
+                byte[] buffer = new byte[fileStream.Length];
+                fileStream.Read(buffer, 0, buffer.Length);
+                fileStream.Close();
 
                 // The source stream is closed before the same variable is reused for the output
                 // file, so the finally block only closes the output.
-                ZipFile = File.Create(ZipedFile);
-                ZipStream = new ZipOutputStream(ZipFile);
+                fileStream = File.Create(ZipedFile);
+                ZipStream = new ZipOutputStream(fileStream);
                 ZipStream.Password = Password;
                 ZipEntry = new ZipEntry(Path.GetFileName(FileToZip));
 
@@ -191,10 +191,10 @@ namespace DataClass
                     ZipStream.Close();
                 }
 
-                if (ZipFile != null)
+                if (fileStream != null)
                 {
-                    ZipFile.Close();
-                    ZipFile = null;
+                    fileStream.Close();
+                    fileStream = null;
                 }
                 GC.Collect();
                 GC.Collect(1);
@@ -277,11 +277,11 @@ namespace DataClass
 
                     if (theEntry.Name != String.Empty)
                     {
-                        string n1 = theEntry.Name;//获取名称 
+                        string entryName = theEntry.Name;//获取名称 
                         // A leading "/" or "\" is stripped; otherwise Path.Combine would treat the
                         // name as rooted and discard ZipedFolder.
-                        if (n1.StartsWith("/") || n1.StartsWith(@"\")) n1 = n1.Substring(1, n1.Length - 1);
-                        fileName = Path.Combine(ZipedFolder, n1);
+                        if (entryName.StartsWith("/") || entryName.StartsWith(@"\")) entryName = entryName.Substring(1, entryName.Length - 1);
+                        fileName = Path.Combine(ZipedFolder, entryName);
                         fileName = fileName.Replace(@"/", @"\");//替换斜杠
                         // GetFullPath resolves any ".." segments before the prefix test, so names
                         // that climb out of the target folder are caught.
@@ -306,7 +306,7 @@ namespace DataClass
                             Directory.CreateDirectory(Path.GetDirectoryName(fileName));
                             streamWriter = File.Create(fileName);
                             int size = 2048;
-                            byte[] data = new byte[2048];
+                            byte[] data = new byte[size];
                             while (true)
                             {
                                 // Reading in 2048-byte chunks until Read returns 0 copies exactly
