@@ -27,11 +27,11 @@ namespace DataClass.DealControl
                     for (int x = 0; x < mnuLevelOne.DropDownItems.Count; x++)
                     {
                         TreeNode TBaseNodeChd = TBaseNode.Nodes.Add(mnuLevelOne.DropDownItems[x].Text);
-                        ToolStripDropDownItem mnuLeveTwo = mnuLevelOne.DropDownItems[x] as ToolStripDropDownItem;
-                        if (mnuLeveTwo != null && mnuLeveTwo.HasDropDownItems && mnuLeveTwo.DropDownItems.Count > 0)
+                        ToolStripDropDownItem mnuLevelTwo = mnuLevelOne.DropDownItems[x] as ToolStripDropDownItem;
+                        if (mnuLevelTwo != null && mnuLevelTwo.HasDropDownItems && mnuLevelTwo.DropDownItems.Count > 0)
                         {
-                            for (int y = 0; y < mnuLeveTwo.DropDownItems.Count; y++)
-                                TBaseNodeChd.Nodes.Add(mnuLeveTwo.DropDownItems[y].Text);
+                            for (int y = 0; y < mnuLevelTwo.DropDownItems.Count; y++)
+                                TBaseNodeChd.Nodes.Add(mnuLevelTwo.DropDownItems[y].Text);
                         }
                     }
                 }
@@ -69,9 +69,9 @@ namespace DataClass.DealControl
             {
                 treeView.Nodes.Clear();
                 ImageList img = new ImageList();
-                img.Images.Add((Image)Resource1.parent);
-                img.Images.Add((Image)Resource1.child);
-                img.Images.Add((Image)Resource1.blank);
+                img.Images.Add(Resource1.parent);
+                img.Images.Add(Resource1.child);
+                img.Images.Add(Resource1.blank);
                 treeView.ImageList = img;
                 treeView.SelectedImageIndex = 2;
                 SortedList sl = new SortedList();
@@ -88,26 +88,26 @@ namespace DataClass.DealControl
                     {
                         if (dt.Rows[i]["标识"].ToString().Length == 4)
                         {
-                            TreeNode T = new TreeNode();
-                            T.Text = dt.Rows[i]["内容"].ToString();
-                            T.Tag = dt.Rows[i]["标识"].ToString();
-                            T.ImageIndex = 0;
-                            sl.Add(dt.Rows[i]["标识"].ToString(), T);
-                            treeView.Nodes.Add(T);
-                            T.Expand();
+                            TreeNode node = new TreeNode();
+                            node.Text = dt.Rows[i]["内容"].ToString();
+                            node.Tag = dt.Rows[i]["标识"].ToString();
+                            node.ImageIndex = 0;
+                            sl.Add(dt.Rows[i]["标识"].ToString(), node);
+                            treeView.Nodes.Add(node);
+                            node.Expand();
 
                         }
                         else if (dt.Rows[i]["标识"].ToString().Length == 6)
                         {
                             str = dt.Rows[i]["标识"].ToString();
                             str = str.Substring(0, str.Length - 2);
-                            TreeNode TREE = (TreeNode)sl.GetByIndex(sl.IndexOfKey(str));
-                            TreeNode T = new TreeNode();
-                            T.Text = dt.Rows[i]["内容"].ToString();
-                            T.Tag = dt.Rows[i]["标识"].ToString();
-                            T.ImageIndex = 1;
-                            sl.Add(dt.Rows[i]["标识"].ToString(), T);
-                            TREE.Nodes.Add(T);
+                            TreeNode parentNode = (TreeNode)sl.GetByIndex(sl.IndexOfKey(str));
+                            TreeNode node = new TreeNode();
+                            node.Text = dt.Rows[i]["内容"].ToString();
+                            node.Tag = dt.Rows[i]["标识"].ToString();
+                            node.ImageIndex = 1;
+                            sl.Add(dt.Rows[i]["标识"].ToString(), node);
+                            parentNode.Nodes.Add(node);
                         }
                     }
                     treeView.ExpandAll();
