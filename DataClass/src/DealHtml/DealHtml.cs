@@ -110,18 +110,18 @@ namespace DataClass.DealHtml
                 }
             }
             //这是word文件转html修改路径后的html，转发word文件时候添加换行防止两个image连在一起
-            HtmlNodeCollection Ptest = _HtmlDocument.DocumentNode.SelectNodes("//p");
-            if (Ptest != null)
+            HtmlNodeCollection paragraphs = _HtmlDocument.DocumentNode.SelectNodes("//p");
+            if (paragraphs != null)
             {
-                string stringURL = "";
-                for (int i = 0; i < Ptest.Count; i++)
+                string result = "";
+                for (int i = 0; i < paragraphs.Count; i++)
                 {
-                    stringURL += Ptest[i].InnerHtml;
-                    if (String.IsNullOrEmpty(stringURL))
+                    result += paragraphs[i].InnerHtml;
+                    if (String.IsNullOrEmpty(result))
                         continue;
-                    stringURL +=  "<br />";
+                    result +=  "<br />";
                 }
-                return stringURL;
+                return result;
             }
             
 
@@ -172,16 +172,16 @@ namespace DataClass.DealHtml
         /// <param name="node"></param>
         public static string outinnertext(HtmlNode node)
         {
-            string stringURL = "";
+            string result = "";
             if (node.HasChildNodes)
             {
                 HtmlNodeCollection allChildren = node.ChildNodes; //获得根节点的所有子节点
                 for (int i = 0; i < allChildren.Count; i++)
                 {
-                    stringURL += outinnertext(allChildren[i]);
+                    result += outinnertext(allChildren[i]);
 
                 }
-                return stringURL;
+                return result;
             }
             else
                 return nodetext(node);
@@ -193,9 +193,9 @@ namespace DataClass.DealHtml
         /// <returns></returns>
         public static string nodetext(HtmlNode node)
         {
-            string class_s = "";
+            string style = "";
             if (node.ParentNode != null && node.ParentNode.Attributes["style"] != null)
-                class_s = node.ParentNode.Attributes["style"].Value;
+                style = node.ParentNode.Attributes["style"].Value;
             if (node.Name == "img")
             {
                 string newfilename = "";
@@ -218,11 +218,11 @@ namespace DataClass.DealHtml
                 }
                 return node.OuterHtml;
             }
-            else if (!String.IsNullOrEmpty(class_s) && (class_s.Contains("vertical-align:super") || class_s.Contains("vertical-align:sub")))
+            else if (!String.IsNullOrEmpty(style) && (style.Contains("vertical-align:super") || style.Contains("vertical-align:sub")))
             {
-                if (class_s.Contains("vertical-align:super"))
+                if (style.Contains("vertical-align:super"))
                     return "<sup>" + node.InnerText + "</sup>";
-                else if (class_s.Contains("vertical-align:sub"))
+                else if (style.Contains("vertical-align:sub"))
                     return "<sub>" + node.InnerText + "</sub>";
                 else
                     return dealstring(node.OuterHtml);
