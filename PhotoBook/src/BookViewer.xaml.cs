@@ -426,10 +426,10 @@ namespace PhotoBook
 
         private Point GetMouseDelta()
         {
-            Point oldPos = Mouse.GetPosition(pageOddTop);
+            Point newPos = Mouse.GetPosition(pageOddTop);
 
-            double dx = oldPos.X - mouseX;
-            double dy = oldPos.Y - mouseY;
+            double dx = newPos.X - mouseX;
+            double dy = newPos.Y - mouseY;
 
             return new Point(dx, dy);
         }
@@ -437,10 +437,10 @@ namespace PhotoBook
         // sets an internal variable like an old position for the next time
         private void UpdateMousePos()
         {
-            Point delta = Mouse.GetPosition(pageOddTop);
+            Point position = Mouse.GetPosition(pageOddTop);
 
-            mouseX = delta.X;
-            mouseY = delta.Y;
+            mouseX = position.X;
+            mouseY = position.Y;
         }
 
         // takes mouse delta and changes the angle according to the mouse movement
@@ -491,8 +491,6 @@ namespace PhotoBook
         private void UpdateMouseMoveBack(object sender, MouseEventArgs e)
         {
             FrameworkElement control = (sender as FrameworkElement);
-
-            Point mousePos = Mouse.GetPosition(pageOddTop);
 
             if (!control.IsMouseCaptured)
                 control.ReleaseMouseCapture();
