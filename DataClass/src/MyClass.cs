@@ -565,15 +565,15 @@ namespace DataClass
                             oledbcom.CommandText = " SELECT @@IDENTITY as newid";
 
                             object objid = oledbcom.ExecuteScalar();
-                            int newsingnupid;
+                            int newid;
                             // A null or non-numeric identity parses to 0, and 0 is still added to
                             // the list.
-                            int.TryParse(objid == null ? null : objid.ToString(), out newsingnupid);
+                            int.TryParse(objid == null ? null : objid.ToString(), out newid);
                             OleTrans.Commit();
 
                             // The id is added only after a successful commit; a rolled-back
                             // statement is left out, so list positions can drift from the input.
-                            l.Add(newsingnupid);
+                            l.Add(newid);
                         }
                         catch (Exception e1)
                         {
@@ -959,7 +959,7 @@ namespace DataClass
                 // Any ping failure, including a host that blocks ping, counts as no network.
                 return reply.Status == System.Net.NetworkInformation.IPStatus.Success;
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return false;
             }
@@ -976,7 +976,7 @@ namespace DataClass
                 Microsoft.Office.Interop.Word.Application WordApp = (Microsoft.Office.Interop.Word.Application)Activator.CreateInstance(Type.GetTypeFromCLSID(new System.Guid("000209FF-0000-0000-C000-000000000046")));
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 isExist = false;
             }
@@ -1104,16 +1104,12 @@ namespace DataClass
 
                 System.Net.WebResponse result = req.GetResponse();
 
-                Stream s = result.GetResponseStream();
-
                 byte[] buffer = new byte[1024];
 
                 string FileName = Application.StartupPath + "\\" + imgname + ".jpg";
 
                 Stream stream = CreateFile(FileName);
 
-                // This is the second call to GetResponseStream on the same response; the first
-                // stream s is never read.
                 Stream responseStream = result.GetResponseStream();
 
 
@@ -1137,7 +1133,7 @@ namespace DataClass
                 return Image.FromStream(new MemoryStream(File.ReadAllBytes(Application.StartupPath + "\\" + imgname + ".jpg")));
 
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 // Every failure, whether network, JSON or file, returns the built-in
                 // public-account QR image, so callers can't tell the two cases apart.

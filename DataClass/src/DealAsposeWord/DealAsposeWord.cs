@@ -106,10 +106,7 @@ namespace DataClass.DealAsposeWord
             System.Net.WebRequest request = System.Net.WebRequest.Create(url);
             using (System.Net.WebResponse response = request.GetResponse())
             using (System.IO.StreamReader reader = new System.IO.StreamReader(response.GetResponseStream(), System.Text.Encoding.Default))
-            {
-                string str_html = reader.ReadToEnd();
-                return str_html;
-            }
+                return reader.ReadToEnd();
         }
         /// <summary>
         /// 将Word文件另存为HTML文件

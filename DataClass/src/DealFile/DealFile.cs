@@ -63,9 +63,9 @@ namespace DataClass.DealFile
                 else // 否则直接copy文件
 
                 {
-                    string srcfileName = Path.GetFileName(file);
+                    string desfileName = Path.GetFileName(file);
 
-                    srcfileName = desfolderdir + "\\" + srcfileName;
+                    desfileName = desfolderdir + "\\" + desfileName;
 
 
                     if (!Directory.Exists(desfolderdir))
@@ -76,7 +76,7 @@ namespace DataClass.DealFile
                     }
                     while (IsFileInUse(file))
                     {
-                        File.Copy(file, srcfileName, true);
+                        File.Copy(file, desfileName, true);
                         break;  //  文件可以打开时复制一遍
                     }
 
@@ -102,8 +102,6 @@ namespace DataClass.DealFile
                 HttpWebRequest Myrq = (HttpWebRequest)WebRequest.Create(url);
 
                 myrp = Myrq.GetResponse();
-
-                Stream st = myrp.GetResponseStream();
 
                 byte[] by = new byte[1024];
 
@@ -136,7 +134,7 @@ namespace DataClass.DealFile
 
             }
 
-            catch (Exception ex)
+            catch (Exception)
             {
                 return false;
             }

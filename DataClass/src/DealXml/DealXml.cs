@@ -25,9 +25,9 @@ namespace DataClass.DealXml
             XmlNode node = xmldoc.SelectSingleNode(nodeinfo);
             if (node == null)
                 return getstate;
-            XmlNodeList name = node.ChildNodes;
+            XmlNodeList children = node.ChildNodes;
 
-            foreach (XmlNode xn in name)
+            foreach (XmlNode xn in children)
             {
                 XmlElement xe = xn as XmlElement;
                 if (xe != null && xe.Name == nodename)

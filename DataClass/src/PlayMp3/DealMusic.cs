@@ -139,7 +139,6 @@ namespace DataClass.PlayMp3
                 ofd.RestoreDirectory = true;
                 if (ofd.ShowDialog() == DialogResult.OK)
                 {
-                    FileInfo file = new FileInfo(ofd.FileName);
                     string str = "update " + str_tabel + " set " + fielname +"=? where id=" + int.Parse(str_id).ToString();
                     FileStream streams = new FileStream(ofd.FileName, FileMode.Open);
                     BinaryReader reader = new BinaryReader(streams);
@@ -169,13 +168,13 @@ namespace DataClass.PlayMp3
         {
             MyModule myModule = new MyModule();
             DataTable dt = myModule.getDataTable("select * from 代表队信息 order by id");
-            string str_ip = Application.StartupPath + "\\音频\\";
-            if (!Directory.Exists(str_ip)) Directory.CreateDirectory(str_ip);
+            string str_dir = Application.StartupPath + "\\音频\\";
+            if (!Directory.Exists(str_dir)) Directory.CreateDirectory(str_dir);
             for (int i = 0; i < dt.Rows.Count; i++)
             {
                 if (dt.Rows[i]["犯规音频"] != System.DBNull.Value)
                 {
-                    string str_file = str_ip + dt.Rows[i]["id"].ToString() + dt.Rows[i]["名称"].ToString() + ".wav";
+                    string str_file = str_dir + dt.Rows[i]["id"].ToString() + dt.Rows[i]["名称"].ToString() + ".wav";
                     if (!File.Exists(str_file))
                     {
                         byte[] bytes = (byte[])dt.Rows[i]["犯规音频"];
@@ -185,7 +184,7 @@ namespace DataClass.PlayMp3
                         stream.Close();
                         stream.Dispose();
                     }
-                    str_file = str_ip + dt.Rows[i]["id"].ToString() + dt.Rows[i]["名称"].ToString() + "成功.wav";
+                    str_file = str_dir + dt.Rows[i]["id"].ToString() + dt.Rows[i]["名称"].ToString() + "成功.wav";
                     if (!File.Exists(str_file) && dt.Rows[i]["音频"] != System.DBNull.Value)
                     {
                         byte[] bytes = (byte[])dt.Rows[i]["音频"];

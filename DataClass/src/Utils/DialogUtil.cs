@@ -28,8 +28,7 @@ namespace DataClass.Utils
         /// </summary>
         public static bool Confim(string msg)
         {
-            var result = MessageBox.Show(msg, "提示", MessageBoxButtons.OKCancel, MessageBoxIcon.Question) == DialogResult.OK;
-            return result;
+            return MessageBox.Show(msg, "提示", MessageBoxButtons.OKCancel, MessageBoxIcon.Question) == DialogResult.OK;
         }
 
         public static void Tip(Exception ex)

@@ -8,14 +8,13 @@ namespace DataClass.Utils
     public class FileHelper
     {
         //默认编码
-        private static Encoding DefalutEncodeing = Encoding.Default;
+        private static Encoding DefaultEncoding = Encoding.Default;
 
         public static string ReadFile(string realPath)
         {
             try
             {
-                string result = File.ReadAllText(realPath, DefalutEncodeing);
-                return result;
+                return File.ReadAllText(realPath, DefaultEncoding);
             }
             catch (Exception)
             {

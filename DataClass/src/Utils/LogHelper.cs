@@ -122,16 +122,16 @@ namespace DataClass.Utils
             loggerDir = Path.Combine(loggerDir, fileName + ".txt");
             try
             {
-                FileMode oFileModel;
+                FileMode fileMode;
                 // bAppend false truncates the file, so only the latest entry remains.
                 if (bAppend)
-                    oFileModel = FileMode.Append;
+                    fileMode = FileMode.Append;
                 else
-                    oFileModel = FileMode.Create;
-                FileStream fsw = new FileStream(loggerDir, oFileModel, FileAccess.Write);
+                    fileMode = FileMode.Create;
+                FileStream fsw = new FileStream(loggerDir, fileMode, FileAccess.Write);
                 StreamWriter swr = new StreamWriter(fsw);
-                string s16_Time = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-                swr.Write("[" + s16_Time + "]" + sInfo + "\r\n\r\n");
+                string time = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                swr.Write("[" + time + "]" + sInfo + "\r\n\r\n");
                 swr.Close();
                 fsw.Close();
             }
