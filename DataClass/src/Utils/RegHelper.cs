@@ -146,7 +146,7 @@ namespace DataClass.Utils
 
             // Image src values are resolved against the folder that holds the html file.
             string htmlFolder = Path.GetDirectoryName(filePath);
-            sourceList = CtrlPathAndMoveFile(sourceList, regRuleSets, htmlFolder);
+            sourceList = CtrlPathAndMoveFile(sourceList, htmlFolder);
             return sourceList;
         }
 
@@ -306,9 +306,8 @@ namespace DataClass.Utils
         /// 字符的处理（重点是文件夹）
         /// </summary>
         /// <param name="regModals"></param>
-        /// <param name="ruleSets"></param>
         /// <param name="tmpFilePath"></param>
-        private static List<RegModal> CtrlPathAndMoveFile(List<RegModal> regModals, List<RegRuleSet> ruleSets, string tmpFilePath)
+        private static List<RegModal> CtrlPathAndMoveFile(List<RegModal> regModals, string tmpFilePath)
         {
             HtmlAgilityPack.HtmlDocument doc = new HtmlAgilityPack.HtmlDocument();
             List<string> delList = new List<string>();
